@@ -317,7 +317,6 @@ public partial class MainForm : Form
         TPIHandshakeServer?.Close();
         LogMessage(GetHostNameFromPort(serverPort), "*****", "LOG", currentState, "Listener stopped!");
         WriteToFile();
-        Application.Exit();
     }
 
     private void EditUserConfigToolStripMenuItem_Click(object sender, EventArgs e)
