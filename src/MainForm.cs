@@ -667,21 +667,20 @@ public partial class MainForm : Form
             var configFile = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
             var frmEdit = new Form() { AutoScroll = true, Width = 450, Text = "Edit Config", StartPosition = FormStartPosition.CenterScreen };
             int lblTop = 0;
-            foreach (var appSetting in ConfigurationManager.AppSettings)
+            foreach (var appSetting in configFile.AppSettings.Settings.AllKeys)
             {
                 Label lbl = new() { Text = appSetting.ToString(), Left = 10, Top = lblTop, AutoSize = true };
                 frmEdit.Controls.Add(lbl);
 
                 TextBox txt = new()
                 {
-                    Text = ConfigurationManager.AppSettings.Get(appSetting.ToString()),
+                    Text = configFile.AppSettings.Settings[appSetting].Value,
                     Width = 200,
                     Left = 200,
                     Top = lblTop
                 };
                 txt.Validated += (sender, e) =>
                 {
-                    ConfigurationManager.AppSettings.Set(appSetting.ToString(), txt.Text);
                     configFile.AppSettings.Settings[appSetting.ToString()].Value = txt.Text;
                     configFile.Save(ConfigurationSaveMode.Modified);
                     ConfigurationManager.RefreshSection("appSettings");
@@ -745,7 +744,7 @@ public partial class MainForm : Form
 
     private static string GetSetting(string setting)
     {
-        return ConfigurationManager.AppSettings.Get(setting)!;
+        return ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings[setting]?.Value!;
     }
 
     private void AddAction(string action)
@@ -1081,7 +1080,7 @@ public partial class MainForm : Form
         }
         else
         {
-            var isStateServer = bool.Parse(ConfigurationManager.AppSettings["IsStateServer"]);
+            var isStateServer = bool.Parse(GetSetting("IsStateServer"));
 
             var gatsHost = GATSAddress.ToString();
             var etestHost = ETestAddress.ToString();
