@@ -645,11 +645,11 @@ public partial class MainForm : Form
     {
         try
         {
-            string[] filePaths = Directory.GetFiles(logDirectory, "ERROR_*");
+            string[] filePaths = Directory.GetFiles(logDirectory, "STATE_SERVER_ERROR_*").OrderBy(File.GetLastWriteTime).ToArray();
             for (int i = 0; i < filePaths.Length - maxLogs; i++)
                 File.Delete(filePaths[i]);
 
-            string[] filePaths2 = Directory.GetFiles(logDirectory, "STATE_SERVER_*");
+            string[] filePaths2 = Directory.GetFiles(logDirectory, "STATE_SERVER_*").Except(filePaths).OrderBy(File.GetLastWriteTime).ToArray();
             for (int i = 0; i < filePaths2.Length - maxLogs; i++)
                 File.Delete(filePaths2[i]);
         }

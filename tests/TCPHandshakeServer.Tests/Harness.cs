@@ -45,8 +45,7 @@ public sealed class Station : IDisposable
             {
                 using var client = listener.AcceptTcpClient();
                 var parms = new StreamReader(client.GetStream(), Encoding.UTF8).ReadToEnd().Split(["%$#"], StringSplitOptions.None);
-                Assert.Equal($"127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}", parms[0]);
-                messages.Add(parms[2] + " " + parms[3]);
+                messages.Add(parms[0] == $"127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}" ? parms[2] + " " + parms[3] : "to " + parms[0]);
             }
         }
         catch (SocketException)
@@ -95,7 +94,7 @@ public sealed class App : IDisposable
 
     public string State => Ui(() => Find<TextBox>("txtState").Text);
 
-    public string[] Grid => Ui(() => Find<DataGridView>("dgvLogs").Rows.Cast<DataGridViewRow>().Select(r => r.Cells[5].Value?.ToString() ?? "").ToArray());
+    public string[] Grid => Ui(() => Find<DataGridView>("dgvLogs").Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells[5].Value?.ToString() ?? "").ToArray());
 
     public string Log => File.Exists(LogFile) ? ReadShared(LogFile).Substring((int)logStart) : "";
 
