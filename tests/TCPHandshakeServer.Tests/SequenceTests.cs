@@ -86,7 +86,8 @@ public class SequenceTests
         App.Send("STATUS", "FAIL", "ETEST");
         Assert.Equal(["TEST RESULT=P,DP=42,VIN=V1", "POST "], [etest.Next(), etest.Next()]);
         Assert.Equal(["WAIT ", "ERESULT RESULT=A,TIMEOUT"], [gats.Next(), gats.Next()]);
-        App.WaitFor(() => app.State == "READY" && gats.Idle() && etest.Idle(), "READY, and nothing more sent");
+        App.WaitFor(() => app.State == "READY", "READY");
+        Assert.True(gats.Idle() && etest.Idle());
 
         App.Send("FLASH", "");
         Assert.Equal("POST ", etest.Next());
