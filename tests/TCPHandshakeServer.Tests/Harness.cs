@@ -62,6 +62,7 @@ public sealed class Station : IDisposable
 public sealed class App : IDisposable
 {
     public static readonly string LogFile = $"STATE_SERVER_{DateTime.Now:yyyyMMdd}.txt";
+    public static readonly string ErrorFile = $"STATE_SERVER_ERROR_{DateTime.Now:yyyyMMdd}.txt";
     public readonly MainForm Form;
     private readonly Thread thread;
     private readonly long logStart = File.Exists(LogFile) ? new FileInfo(LogFile).Length : 0;

@@ -96,8 +96,8 @@ public class ScreenTests
         using var app = new App();
         App.Send("BOGUS", "");
         app.WaitLog("=> ERROR: Invalid Message Type BOGUS");
-        Assert.Contains("=> ERROR: Invalid Message Type BOGUS", App.ReadShared(App.LogFile.Replace("SERVER_", "SERVER_ERROR_")));
-        Assert.DoesNotContain("RECEIVED (BOGUS", App.ReadShared(App.LogFile.Replace("SERVER_", "SERVER_ERROR_")));
+        Assert.Contains("=> ERROR: Invalid Message Type BOGUS", App.ReadShared(App.ErrorFile));
+        Assert.DoesNotContain("RECEIVED (BOGUS", App.ReadShared(App.ErrorFile));
     }
 
     [Fact]
@@ -120,6 +120,6 @@ public class ScreenTests
         listener.Start();
         listener.Stop();
         Assert.Equal([false, true, false, true], old.Select(File.Exists));
-        Assert.True(File.Exists(App.LogFile.Replace("SERVER_", "SERVER_ERROR_")));
+        Assert.True(File.Exists(App.ErrorFile));
     }
 }
