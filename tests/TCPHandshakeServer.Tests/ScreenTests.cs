@@ -43,7 +43,7 @@ public class ScreenTests
         }
 
         App.Send("BOGUS", "");
-        App.WaitFor(() => app.Grid.Length > 0, "a line in the grid");
+        App.WaitFor(() => app.Grid.Contains("=> ERROR: Invalid Message Type BOGUS"), "the message's last line in the grid");
         app.Ui(() => app.Find<DataGridView>("dgvLogs").ContextMenuStrip.Items["tsmClear"].PerformClick());
         Assert.Empty(app.Grid);
     }
@@ -95,8 +95,8 @@ public class ScreenTests
     {
         using var app = new App();
         App.Send("BOGUS", "");
-        app.WaitLog("=> ERROR: Invalid Message Type BOGUS");
-        Assert.Contains("=> ERROR: Invalid Message Type BOGUS", App.ReadShared(App.ErrorFile));
+        App.WaitFor(() => File.Exists(App.ErrorFile) && App.ReadShared(App.ErrorFile).Contains("=> ERROR: Invalid Message Type BOGUS"), "the error file");
+        Assert.Contains("=> ERROR: Invalid Message Type BOGUS", app.Log);
         Assert.DoesNotContain("RECEIVED (BOGUS", App.ReadShared(App.ErrorFile));
     }
 
