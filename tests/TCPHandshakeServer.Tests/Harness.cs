@@ -65,7 +65,7 @@ public sealed class App : IDisposable
     public static readonly string ErrorFile = $"STATE_SERVER_ERROR_{DateTime.Now:yyyyMMdd}.txt";
     public readonly MainForm Form;
     private readonly Thread thread;
-    private readonly long logStart = File.Exists(LogFile) ? new FileInfo(LogFile).Length : 0;
+    private readonly long logStart = ReadShared(LogFile).Length, errorStart = ReadShared(ErrorFile).Length;
 
     public App()
     {
@@ -97,10 +97,15 @@ public sealed class App : IDisposable
 
     public string[] Grid => Ui(() => Find<DataGridView>("dgvLogs").Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells[5].Value?.ToString() ?? "").ToArray());
 
-    public string Log => File.Exists(LogFile) ? ReadShared(LogFile).Substring((int)logStart) : "";
+    public string Log => ReadShared(LogFile).Substring((int)logStart);
 
-    public static string ReadShared(string path)
+    public string ErrorLog => ReadShared(ErrorFile).Substring((int)errorStart);
+
+    private static string ReadShared(string path)
     {
+        if (!File.Exists(path))
+            return "";
+
         using var stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete);
         return new StreamReader(stream).ReadToEnd();
     }

@@ -95,9 +95,9 @@ public class ScreenTests
     {
         using var app = new App();
         App.Send("BOGUS", "");
-        App.WaitFor(() => File.Exists(App.ErrorFile) && App.ReadShared(App.ErrorFile).Contains("=> ERROR: Invalid Message Type BOGUS"), "the error file");
+        App.WaitFor(() => app.ErrorLog.Contains("=> ERROR: Invalid Message Type BOGUS"), "the line in the error file");
         Assert.Contains("=> ERROR: Invalid Message Type BOGUS", app.Log);
-        Assert.DoesNotContain("RECEIVED (BOGUS", App.ReadShared(App.ErrorFile));
+        Assert.DoesNotContain("RECEIVED (BOGUS", app.ErrorLog);
     }
 
     [Fact]
