@@ -1187,6 +1187,7 @@ public partial class MainForm : Form
 
                                         default:
                                             LogMessage(serverApp, "*****", "ERROR", currentState, "Invalid message type (" + incomingData + ") for this state (" + currentState + ")");
+                                            timeoutTimer?.Start();
                                             break;
                                     }
                                     break;
@@ -1245,6 +1246,8 @@ public partial class MainForm : Form
                                     break;
                             }
                         }
+                        else
+                            timeoutTimer?.Start(); // Still testing: wait again for the step to finish
                         break;
 
                     case "QSTATUS":
@@ -1254,6 +1257,7 @@ public partial class MainForm : Form
 
                     default:
                         LogMessage(clientName, serverApp, "ERROR", currentState, $"=> ERROR: Invalid Message Type " + msgType);
+                        timeoutTimer?.Start();
                         break;
                 }
             }

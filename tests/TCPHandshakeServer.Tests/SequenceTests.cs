@@ -77,7 +77,9 @@ public class SequenceTests
         using var app = new App();
 
         App.Send("PREDATA", "5,HELLO");
-        Assert.Equal(["WAIT ", "ERESULT RESULT=A,TIMEOUT"], [gats.Next(), gats.Next()]);
+        Assert.Equal("WAIT ", gats.Next());
+        App.Send("STATUS", "TESTING", "ETEST");
+        Assert.Equal("ERESULT RESULT=A,TIMEOUT", gats.Next());
         Assert.Equal(["PREDATA 5,HELLO", "POST "], [etest.Next(), etest.Next()]);
         app.WaitLog("TEST ABORTED!");
         App.WaitFor(() => app.State == "READY", "READY");
@@ -89,7 +91,14 @@ public class SequenceTests
         App.WaitFor(() => app.State == "READY", "READY");
         Assert.True(gats.Idle() && etest.Idle());
 
+        App.Send("FRESULT", "RESULT=P,DP=42,VIN=V1");
+        App.Send("STATUS", "BUSY", "ETEST");
+        Assert.Equal(["TEST RESULT=P,DP=42,VIN=V1", "POST "], [etest.Next(), etest.Next()]);
+        Assert.Equal(["WAIT ", "ERESULT RESULT=A,TIMEOUT"], [gats.Next(), gats.Next()]);
+        App.WaitFor(() => app.State == "READY", "READY");
+
         App.Send("FLASH", "");
+        App.Send("BOGUS", "");
         Assert.Equal("POST ", etest.Next());
         app.WaitLog("Timeout in processing FLASH");
         Assert.True(gats.Idle());
