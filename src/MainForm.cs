@@ -414,8 +414,8 @@ public partial class MainForm : Form
     {
         try
         {
-            Task listenerTask = new(ProcessLogFile);
-            listenerTask.Start();
+            Task logFileTask = new(ProcessLogFile);
+            logFileTask.Start();
 
             timeoutTimer?.Close();
             timeoutTimer = new();
@@ -477,8 +477,8 @@ public partial class MainForm : Form
             SetCurrentState(state);
 
             // Start process to write messages to file
-            Task listenerTask = new(ProcessLogFile);
-            listenerTask.Start();
+            Task logFileTask = new(ProcessLogFile);
+            logFileTask.Start();
 
             timeoutTimer?.Close();
             timeoutTimer = new();
@@ -645,13 +645,13 @@ public partial class MainForm : Form
     {
         try
         {
-            string[] filePaths = Directory.GetFiles(logDirectory, "STATE_SERVER_ERROR_*").OrderBy(File.GetLastWriteTime).ToArray();
-            for (int i = 0; i < filePaths.Length - maxLogs; i++)
-                File.Delete(filePaths[i]);
+            string[] errorLogPaths = Directory.GetFiles(logDirectory, "STATE_SERVER_ERROR_*").OrderBy(File.GetLastWriteTime).ToArray();
+            for (int i = 0; i < errorLogPaths.Length - maxLogs; i++)
+                File.Delete(errorLogPaths[i]);
 
-            string[] filePaths2 = Directory.GetFiles(logDirectory, "STATE_SERVER_*").Except(filePaths).OrderBy(File.GetLastWriteTime).ToArray();
-            for (int i = 0; i < filePaths2.Length - maxLogs; i++)
-                File.Delete(filePaths2[i]);
+            string[] logPaths = Directory.GetFiles(logDirectory, "STATE_SERVER_*").Except(errorLogPaths).OrderBy(File.GetLastWriteTime).ToArray();
+            for (int i = 0; i < logPaths.Length - maxLogs; i++)
+                File.Delete(logPaths[i]);
         }
         catch (Exception ex)
         {
@@ -663,7 +663,7 @@ public partial class MainForm : Form
     {
         try
         {
-            bool restartSever = false;
+            bool restartServer = false;
             var configFile = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
             var frmEdit = new Form() { AutoScroll = true, Width = 450, Text = "Edit Config", StartPosition = FormStartPosition.CenterScreen };
             int lblTop = 0;
@@ -685,7 +685,7 @@ public partial class MainForm : Form
                     configFile.Save(ConfigurationSaveMode.Modified);
                     ConfigurationManager.RefreshSection("appSettings");
 
-                    restartSever = restartSever || (lbl.Text == "HostAddress" || lbl.Text == "ServerPort");
+                    restartServer = restartServer || (lbl.Text == "HostAddress" || lbl.Text == "ServerPort");
                 };
                 frmEdit.Controls.Add(txt);
 
@@ -695,7 +695,7 @@ public partial class MainForm : Form
             frmEdit.ShowDialog();
             LoadConfigFile();
 
-            if (restartSever)
+            if (restartServer)
                 StartServer();
         }
         catch (Exception ex)
