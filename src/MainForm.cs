@@ -899,15 +899,15 @@ public partial class MainForm : Form
             if (secondResult.Length == 0)
                 return string.Join(",", firstResult.Split(',').Distinct());
 
-            var firstReslt = firstResult.Split(',')[0];
-            var secondReslt = secondResult.Split(',')[0];
-            if (firstReslt == "RESULT=P" && secondReslt == "RESULT=P")
+            var firstStatus = firstResult.Split(',')[0];
+            var secondStatus = secondResult.Split(',')[0];
+            if (firstStatus == "RESULT=P" && secondStatus == "RESULT=P")
                 return string.Join(",", secondResult.Split(',').Distinct());
 
-            if (firstReslt == "RESULT=P" && (secondReslt == "RESULT=F" || secondReslt == "RESULT=A"))
+            if (firstStatus == "RESULT=P" && (secondStatus == "RESULT=F" || secondStatus == "RESULT=A"))
                 return string.Join(",", secondResult.Split(',').Distinct());
 
-            if ((firstReslt == "RESULT=F" || firstReslt == "RESULT=A") && secondReslt == "RESULT=P")
+            if ((firstStatus == "RESULT=F" || firstStatus == "RESULT=A") && secondStatus == "RESULT=P")
                 return string.Join(",", firstResult.Split(',').Distinct());
 
             var firstList = firstResult.Split(',').ToList();
@@ -963,17 +963,17 @@ public partial class MainForm : Form
                 printResult += NEW_LINE + "VIN: " + vin + NEW_LINE;
                 printResult += "STN: " + stationNum + " DP# " + dpNum + NEW_LINE;
 
-                string result3;
+                string status;
                 if (res[0].Contains('=') && res[0].Split('=')[1] == "F")
                 {
-                    result3 = $"Failed - FLTS ({res.Length - 5}){NEW_LINE}";
+                    status = $"Failed - FLTS ({res.Length - 5}){NEW_LINE}";
                     for (int i = 5; i < res.Length && faultCount-- > 0; i++)
-                        result3 += " " + res[i].Split('=')[1] + " " + GetFaultDescription(res[i].Split('=')[1]) + NEW_LINE;
+                        status += " " + res[i].Split('=')[1] + " " + GetFaultDescription(res[i].Split('=')[1]) + NEW_LINE;
                 }
                 else
-                    result3 = "Passed";
+                    status = "Passed";
 
-                printResult += "Test Status:" + result3 + NEW_LINE;
+                printResult += "Test Status:" + status + NEW_LINE;
 
                 if (txtAction.Text == "BOTH" || txtAction.Text == "FLASH")
                 {
@@ -994,34 +994,34 @@ public partial class MainForm : Form
                 printResult += NEW_LINE + "VIN: " + vin + NEW_LINE;
                 printResult += "STN: " + stationNum + " DP# " + dpNum + NEW_LINE;
 
-                string result3;
+                string status;
                 if (etres[0].Split('=')[1] == "F" || dpres[0].Split('=')[1] == "F")
                 {
-                    result3 = $"Failed - FLTS ({etres.Length - 5 + dpres.Length - 5}){NEW_LINE}";
+                    status = $"Failed - FLTS ({etres.Length - 5 + dpres.Length - 5}){NEW_LINE}";
                     for (int i = 5; i < etres.Length && faultCount-- > 0; i++)
-                        result3 += " " + etres[i].Split('=')[1] + " " + GetFaultDescription(etres[i].Split('=')[1]) + NEW_LINE;
+                        status += " " + etres[i].Split('=')[1] + " " + GetFaultDescription(etres[i].Split('=')[1]) + NEW_LINE;
                     for (int i = 5; i < dpres.Length && faultCount-- > 0; i++)
-                        result3 += " " + dpres[i].Split('=')[1] + " " + GetFaultDescription(dpres[i].Split('=')[1]) + NEW_LINE;
+                        status += " " + dpres[i].Split('=')[1] + " " + GetFaultDescription(dpres[i].Split('=')[1]) + NEW_LINE;
                 }
                 else
-                    result3 = "Passed";
+                    status = "Passed";
 
-                printResult += "Test Status:" + result3 + NEW_LINE;
+                printResult += "Test Status:" + status + NEW_LINE;
 
                 if (flres[0].Split('=').Length < 2)
                 {
-                    result3 = "Failed" + NEW_LINE;
+                    status = "Failed" + NEW_LINE;
                 }
                 else if (flres[0].Split('=')[1] == "F")
                 {
-                    result3 = $"Failed - FLTS ({flres.Length - 3}){NEW_LINE}";
+                    status = $"Failed - FLTS ({flres.Length - 3}){NEW_LINE}";
                     for (int i = 3; i < flres.Length && faultCount-- > 0; i++)
-                        result3 += " " + flres[i].Split('=')[1] + " " + GetFaultDescription(flres[i].Split('=')[1]) + NEW_LINE;
+                        status += " " + flres[i].Split('=')[1] + " " + GetFaultDescription(flres[i].Split('=')[1]) + NEW_LINE;
                 }
                 else
-                    result3 = "Passed";
+                    status = "Passed";
 
-                printResult += "Flash Status:" + result3 + NEW_LINE;
+                printResult += "Flash Status:" + status + NEW_LINE;
             }
             else // GATS Only
             {
@@ -1043,19 +1043,19 @@ public partial class MainForm : Form
                 printResult += NEW_LINE + "VIN: " + vin + NEW_LINE;
                 printResult += "STN: " + stationNum + " DP# " + dpNum + NEW_LINE;
 
-                string result3;
+                string status;
                 if (flres[0].Contains('=') && flres[0].Split('=')[1] == "F" || dpres[0].Split('=')[1] == "F")
                 {
-                    result3 = $"Failed - FLTS ({flres.Length - 5 + dpres.Length - 5}){NEW_LINE}";
+                    status = $"Failed - FLTS ({flres.Length - 5 + dpres.Length - 5}){NEW_LINE}";
                     for (int i = 5; i < flres.Length && faultCount-- > 0; i++)
-                        result3 += " " + flres[i].Split('=')[1] + " " + GetFaultDescription(flres[i].Split('=')[1]) + NEW_LINE;
+                        status += " " + flres[i].Split('=')[1] + " " + GetFaultDescription(flres[i].Split('=')[1]) + NEW_LINE;
                     for (int i = 5; i < dpres.Length && faultCount-- > 0; i++)
-                        result3 += " " + dpres[i].Split('=')[1] + " " + GetFaultDescription(dpres[i].Split('=')[1]) + NEW_LINE;
+                        status += " " + dpres[i].Split('=')[1] + " " + GetFaultDescription(dpres[i].Split('=')[1]) + NEW_LINE;
                 }
                 else
-                    result3 = "Passed";
+                    status = "Passed";
 
-                printResult += "Test Status:" + result3 + NEW_LINE;
+                printResult += "Test Status:" + status + NEW_LINE;
 
                 if (txtAction.Text == "BOTH" || txtAction.Text == "FLASH")
                 {
