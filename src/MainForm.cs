@@ -185,8 +185,7 @@ public partial class MainForm : Form
             this.dgvLogs.RowHeadersWidthSizeMode = DataGridViewRowHeadersWidthSizeMode.EnableResizing;
             this.dgvLogs.RowHeadersVisible = false;
 
-            Type dgvType = this.dgvLogs.GetType();
-            var pi = dgvType.GetProperty("DoubleBuffered", BindingFlags.Instance | BindingFlags.NonPublic);
+            var pi = this.dgvLogs.GetType().GetProperty("DoubleBuffered", BindingFlags.Instance | BindingFlags.NonPublic);
             if (pi == null)
             {
                 return;
@@ -276,7 +275,7 @@ public partial class MainForm : Form
         }
         catch (Exception ex)
         {
-            LogMessage(serverApp, "*****", "ERROR", currentState, $"Error in writing to log files - {ex.ToString()}");
+            LogMessage(serverApp, "*****", "ERROR", currentState, $"Error in writing to log files - {ex}");
         }
     }
 
@@ -389,7 +388,7 @@ public partial class MainForm : Form
             stream.Write(data, 0, data.Length);
             stream.Flush();
 
-            string clientName = GetHostNameFromPort(int.Parse(txtSendPort.Text));
+            string clientName = GetHostNameFromPort(port);
             LogMessage(serverApp, clientName, "LOG", currentState, "=> SENT to (" + clientName + ")");
         }
         catch (ArgumentNullException ex)
@@ -452,7 +451,7 @@ public partial class MainForm : Form
 
         while (stream.DataAvailable && (i = stream.Read(bytes, 0, bytes.Length)) != 0)
         {
-            string data = Encoding.UTF8.GetString(bytes, 0, i); ;
+            string data = Encoding.UTF8.GetString(bytes, 0, i);
             Console.WriteLine($"Received ({data.Length}): {data}");
 
             data = data.ToUpper();
@@ -669,7 +668,7 @@ public partial class MainForm : Form
             int lblTop = 0;
             foreach (var appSetting in configFile.AppSettings.Settings.AllKeys)
             {
-                Label lbl = new() { Text = appSetting.ToString(), Left = 10, Top = lblTop, AutoSize = true };
+                Label lbl = new() { Text = appSetting, Left = 10, Top = lblTop, AutoSize = true };
                 frmEdit.Controls.Add(lbl);
 
                 TextBox txt = new()
@@ -681,7 +680,7 @@ public partial class MainForm : Form
                 };
                 txt.Validated += (sender, e) =>
                 {
-                    configFile.AppSettings.Settings[appSetting.ToString()].Value = txt.Text;
+                    configFile.AppSettings.Settings[appSetting].Value = txt.Text;
                     configFile.Save(ConfigurationSaveMode.Modified);
                     ConfigurationManager.RefreshSection("appSettings");
 
@@ -914,10 +913,7 @@ public partial class MainForm : Form
             var secondList = secondResult.Split(',').ToList();
             secondList.RemoveAt(4);
 
-            var mergedResult = firstList.Concat(secondList).Distinct().ToList();
-
-            string selectedResult = string.Join(",", mergedResult.ToArray());
-            return selectedResult;
+            return string.Join(",", firstList.Concat(secondList).Distinct());
         }
         catch (Exception ex)
         {
@@ -1108,7 +1104,7 @@ public partial class MainForm : Form
                         SetCurrentState(msgType);
                         if (!ValidateBuildData(incomingData))
                         {
-                            LogMessage(flashApp, serverApp, "ERROR", "INCOMPLETE DATA", $"Build data is incomplete!");
+                            LogMessage(flashApp, serverApp, "ERROR", "INCOMPLETE DATA", "Build data is incomplete!");
                         }
 
                         SendData(gatsHost, flashPort, "WAIT", "");
@@ -1256,7 +1252,7 @@ public partial class MainForm : Form
                         break;
 
                     default:
-                        LogMessage(clientName, serverApp, "ERROR", currentState, $"=> ERROR: Invalid Message Type " + msgType);
+                        LogMessage(clientName, serverApp, "ERROR", currentState, "=> ERROR: Invalid Message Type " + msgType);
                         timeoutTimer?.Start();
                         break;
                 }
